@@ -29,6 +29,7 @@ namespace Telerik.NetworkConnections.Linux
             // the result may be empty.
             string result = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
+            process.Dispose();
 
             return result;
         }

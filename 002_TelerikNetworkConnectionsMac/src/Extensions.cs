@@ -29,6 +29,7 @@ namespace Telerik.NetworkConnections.Mac
             // child blocked while this side waits for exit.
             var result = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
+            process.Dispose();
 
             return result;
         }

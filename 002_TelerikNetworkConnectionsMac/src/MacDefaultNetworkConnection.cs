@@ -235,6 +235,7 @@ namespace Telerik.NetworkConnections.Mac
                 // Output is redirected but never read, and the exit code is not checked, so a
                 // refused prompt or failed script goes unreported.
                 process.WaitForExit();
+                process.Dispose();
             }
 
     }
