@@ -1,9 +1,5 @@
 namespace Telerik.NetworkConnections.Mac
 {
-    /// <summary>
-    /// These values match the literals used inside MacDefaultNetworkConnection, so changing one
-    /// here does not change behaviour there.
-    /// </summary>
     internal static class Constants
     {
         public const string OSPlatformMac = "OSX";

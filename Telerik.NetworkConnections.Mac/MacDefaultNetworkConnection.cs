@@ -50,18 +50,18 @@ namespace Telerik.NetworkConnections.Mac
                 this.IsProxyAutoConfigEnabled(proxySettingsString),
                 this.GetProxyAutoConfigUrl(proxySettingsString),
                 this.GetBypassHosts(proxySettingsString),
-                this.GetProtocolProxyEnabled("http", proxySettingsString),
-                this.GetProtocolProxyHost("http", proxySettingsString),
-                this.GetProtocolProxyPort("http", proxySettingsString),
-                this.GetProtocolProxyEnabled("https", proxySettingsString),
-                this.GetProtocolProxyHost("https", proxySettingsString),
-                this.GetProtocolProxyPort("https", proxySettingsString),
-                this.GetProtocolProxyEnabled("ftp", proxySettingsString),
-                this.GetProtocolProxyHost("ftp", proxySettingsString),
-                this.GetProtocolProxyPort("ftp", proxySettingsString),
-                this.GetProtocolProxyEnabled("socks", proxySettingsString),
-                this.GetProtocolProxyHost("socks", proxySettingsString),
-                this.GetProtocolProxyPort("socks", proxySettingsString)
+                this.GetProtocolProxyEnabled(Constants.HttpProtocol, proxySettingsString),
+                this.GetProtocolProxyHost(Constants.HttpProtocol, proxySettingsString),
+                this.GetProtocolProxyPort(Constants.HttpProtocol, proxySettingsString),
+                this.GetProtocolProxyEnabled(Constants.HttpsProtocol, proxySettingsString),
+                this.GetProtocolProxyHost(Constants.HttpsProtocol, proxySettingsString),
+                this.GetProtocolProxyPort(Constants.HttpsProtocol, proxySettingsString),
+                this.GetProtocolProxyEnabled(Constants.FtpProtocol, proxySettingsString),
+                this.GetProtocolProxyHost(Constants.FtpProtocol, proxySettingsString),
+                this.GetProtocolProxyPort(Constants.FtpProtocol, proxySettingsString),
+                this.GetProtocolProxyEnabled(Constants.SocksProtocol, proxySettingsString),
+                this.GetProtocolProxyHost(Constants.SocksProtocol, proxySettingsString),
+                this.GetProtocolProxyPort(Constants.SocksProtocol, proxySettingsString)
            );
         }
 
@@ -72,21 +72,21 @@ namespace Telerik.NetworkConnections.Mac
             var script = string.Format(Scripts.SetProxySettingsForNetworkInterfaceFormat,
                 networkInterface,
                 this.BoolToOnOffString(proxySettings.UseWebProxyAutoDiscovery),
-                this.GetValueInSingleQuotesOrDefaultIfNullOrWhiteSpace(proxySettings.ProxyAutoConfigUrl, "'(null)'"),
+                this.GetValueInSingleQuotesOrDefaultIfNullOrWhiteSpace(proxySettings.ProxyAutoConfigUrl, Constants.ProxyAutoConfigUrlEmptyString),
                 this.BoolToOnOffString(proxySettings.ProxyAutoConfigEnabled),
-                this.GetValueInSingleQuotesOrDefaultIfNullOrWhiteSpace(proxySettings.HttpProxyHost, "''"),
+                this.GetValueInSingleQuotesOrDefaultIfNullOrWhiteSpace(proxySettings.HttpProxyHost, Constants.EmptyString),
                 proxySettings.HttpProxyPort,
                 this.BoolToOnOffString(proxySettings.HttpProxyEnabled),
-                this.GetValueInSingleQuotesOrDefaultIfNullOrWhiteSpace(proxySettings.HttpsProxyHost, "''"),
+                this.GetValueInSingleQuotesOrDefaultIfNullOrWhiteSpace(proxySettings.HttpsProxyHost, Constants.EmptyString),
                 proxySettings.HttpsProxyPort,
                 this.BoolToOnOffString(proxySettings.HttpsProxyEnabled),
-                this.GetValueInSingleQuotesOrDefaultIfNullOrWhiteSpace(proxySettings.FtpProxyHost, "''"),
+                this.GetValueInSingleQuotesOrDefaultIfNullOrWhiteSpace(proxySettings.FtpProxyHost, Constants.EmptyString),
                 proxySettings.FtpProxyPort,
                 this.BoolToOnOffString(proxySettings.FtpProxyEnabled),
-                this.GetValueInSingleQuotesOrDefaultIfNullOrWhiteSpace(proxySettings.SocksProxyHost, "''"),
+                this.GetValueInSingleQuotesOrDefaultIfNullOrWhiteSpace(proxySettings.SocksProxyHost, Constants.EmptyString),
                 proxySettings.SocksProxyPort,
                 this.BoolToOnOffString(proxySettings.SocksProxyEnabled),
-                this.GetValueInSingleQuotesOrDefaultIfNullOrWhiteSpace(proxySettings.BypassHosts?.Replace(";", ", "), "Empty")
+                this.GetValueInSingleQuotesOrDefaultIfNullOrWhiteSpace(proxySettings.BypassHosts?.Replace(";", ", "), Constants.BypassHostsEmptyString)
                 );
 
             var prompt = string.Format(AdminPromptForSettingProxySettingsFormat, networkInterface);
@@ -193,20 +193,20 @@ namespace Telerik.NetworkConnections.Mac
         {
             switch (protocol)
             {
-                case "http":
+                case Constants.HttpProtocol:
                     return 0;
-                case "https":
+                case Constants.HttpsProtocol:
                     return 1;
-                case "ftp":
+                case Constants.FtpProtocol:
                     return 2;
-                case "socks":
+                case Constants.SocksProtocol:
                     return 3;
                 default:
                     return -1;
             }
         }
 
-        private string BoolToOnOffString(bool value) => value ? "on" : "off";
+        private string BoolToOnOffString(bool value) => value ? Constants.On : Constants.Off;
 
         /// <summary>
         /// Quotes and backslashes are removed rather than escaped, so a value can never close the
