@@ -7,12 +7,12 @@ namespace Telerik.NetworkConnections.Linux
         /// <summary>
         /// Single quote that gsettings puts around string values.
         /// </summary>
-        public const string StringDelimiter = "\u0027";
+        public const string StringDelimiter = "'";
 
         /// <summary>
         /// Two single quotes, which bash passes as one empty argument.
         /// </summary>
-        public const string EmptyString = "\u0027\u0027";
+        public const string EmptyString = "''";
 
         public const string EmptyArray = "[]";
     }

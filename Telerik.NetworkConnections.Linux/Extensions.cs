@@ -93,10 +93,10 @@ namespace Telerik.NetworkConnections.Linux
             // Remove leading '[' & trailing ']' chars
             gsettingsIgnoredHosts = gsettingsIgnoredHosts.Trim('[', ']');
 
-            // Separate '\u0027 and ',' chars
+            // Split on ',' and ' ', and drop the quotes around each host
             var result = gsettingsIgnoredHosts
                 .Split(new char[] { ',', ' ' }, System.StringSplitOptions.RemoveEmptyEntries)
-                .Select(x => x.Trim('\u0027'));
+                .Select(x => x.Trim('\''));
 
             // Join with ';'
             return string.Join(";", result);
@@ -116,9 +116,7 @@ namespace Telerik.NetworkConnections.Linux
             // Split by ';'
             var ignoredHosts = fiddlerIgnoredHosts.Split(';').Select(x => $"'{x}'");
 
-            var result = $"[{string.Join(", ", ignoredHosts)}]".ToBashSingleQuoted();
-
-            return result;
+            return $"[{string.Join(", ", ignoredHosts)}]".ToBashSingleQuoted();
         }
     }
 }

@@ -15,8 +15,8 @@ namespace Telerik.NetworkConnections.Linux
         /// </summary>
         public override ProxySettings GetCurrentProxySettings()
         {
-            // GNOME-specific. hosts - respectively [httpHost, httpPort, httpsHost, httpsPort, ftpHost, ftpPort, socksHost, socksPort, proxyMode, proxyAutoConfigUrl]
-            var response = (Extensions.ExecuteBash(
+            // GNOME-specific. values - respectively [httpHost, httpPort, httpsHost, httpsPort, ftpHost, ftpPort, socksHost, socksPort, proxyMode, proxyAutoConfigUrl, ignoreHosts]
+            var response = Extensions.ExecuteBash(
                 $"gsettings get org.gnome.system.proxy.http host\n" +
                 $"gsettings get org.gnome.system.proxy.http port\n" +
                 $"gsettings get org.gnome.system.proxy.https host\n" +
@@ -27,7 +27,7 @@ namespace Telerik.NetworkConnections.Linux
                 $"gsettings get org.gnome.system.proxy.socks port\n" +
                 $"gsettings get org.gnome.system.proxy mode\n" +
                 $"gsettings get org.gnome.system.proxy autoconfig-url\n" +
-                $"gsettings get org.gnome.system.proxy ignore-hosts").NormalizeStringResponse()).Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+                $"gsettings get org.gnome.system.proxy ignore-hosts").NormalizeStringResponse().Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
 
             var proxyMode = response[8].ToProxyMode();
             // A host counts as enabled only in manual mode; in auto or none mode the stored hosts

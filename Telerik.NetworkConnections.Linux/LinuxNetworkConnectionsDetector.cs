@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 
 namespace Telerik.NetworkConnections.Linux
 {
-    [NetworkConnectionsDetectorExportAttribute(Constants.OSPlatformLinux)]
+    [NetworkConnectionsDetectorExport(Constants.OSPlatformLinux)]
     internal class LinuxNetworkConnectionsDetector : INetworkConnectionsDetector
     {
         public ISet<NetworkConnection> Detect()
