@@ -179,9 +179,8 @@ namespace Telerik.NetworkConnections.Mac
             }
 
             var match = PortRegex.Matches(proxySettingsString)[index].Groups[1].Value;
-            ushort result = 0;
             // A missing or unparsable port, or one above 65535, leaves 0.
-            ushort.TryParse(match, out result);
+            ushort.TryParse(match, out var result);
             return result;
         }
 
